@@ -557,7 +557,7 @@ public class Form1 : System.Windows.Forms.Form
         status.Visible = false;
 
         // присваиваем параметрам картинки стартовые значения
-        iT = 5;
+        iT = 6;
         iS = 3;
         iD = 1;
         
