@@ -2,6 +2,7 @@ namespace GpsTest.Tests
 {
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using Xunit;
@@ -53,7 +54,7 @@ public class GpsTests
             Program.Until(() => program.Text("status").Contains("On, Off"));
             Assert.Equal(program.Nmea + " On, Off\n" +
                 "Широта: 55.7\nДолгота: 37.6\nСкорость: 18.52\nНаправление: 30\nСпутники: 3/5 (7)\n" +
-                "Время: " + new DateTime(2026, 12, 13, 9, 30, 0) + "\n", program.Text("status"));
+                "Время: " + new DateTime(2026, 12, 13, 9, 30, 0).ToString(CultureInfo.InvariantCulture) + "\n", program.Text("status"));
         }
     }
 

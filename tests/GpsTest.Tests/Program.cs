@@ -70,9 +70,12 @@ public class Program : IDisposable
         Do(() => { item.PerformClick(); return 0; });
     }
 
-    public void Press(string button)
+    public void Press(string button, int times = 1)
     {
-        Do(() => { ((Button)Form.Controls[button]).PerformClick(); return 0; });
+        for (int i = 0; i < times; i++)
+        {
+            Do(() => { ((Button)Form.Controls[button]).PerformClick(); return 0; });
+        }
     }
 
     public string Text(string control)

@@ -119,9 +119,7 @@ public class SavePointTests
             program.Press("button1");
             program.Press("nType");
             Assert.Equal("Плохая дорога", program.Text("lType"));
-            program.Press("nType");
-            program.Press("nType");
-            program.Press("nType");
+            program.Press("nType", 3);
             Assert.Equal("Другая опасность", program.Text("lType"));
             program.Press("nType");
             Assert.Equal("Статическая камера", program.Text("lType"));
@@ -140,16 +138,10 @@ public class SavePointTests
         using (Program program = WithFix())
         {
             program.Press("button1");
-            for (int i = 0; i < 4; i++)
-            {
-                program.Press("pSpeed");
-            }
+            program.Press("pSpeed", 4);
             program.Press("Commit");
             program.Press("button1");
-            for (int i = 0; i < 8; i++)
-            {
-                program.Press("nSpeed");
-            }
+            program.Press("nSpeed", 8);
             program.Press("Commit");
             program.Press("button1");
             program.Press("nSpeed");
