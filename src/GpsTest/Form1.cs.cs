@@ -499,19 +499,23 @@ public class Form1 : System.Windows.Forms.Form
     private void button1_Click(object sender, System.EventArgs e)
     {
         // Обработка клика
-        if (position == null)
+        if (position == null || !position.LatitudeValid || !position.LongitudeValid)
         {
-            // With no position received yet, the click does nothing and the dialog stays closed.
+            // With no valid fix received yet, the click does nothing and the dialog stays closed.
             return;
         }
         
         // считываем цифровые обозначения координат в GPS-точке
-        StreamReader sr = new StreamReader(config, Encoding.GetEncoding(1251));
-        // The whole file is read here, at Save_point time, and the same text is written back in
-        // Commit. Anything added to the file between the two clicks is lost. If the file is
-        // missing, StreamReader throws and the dialog never opens.
-        line = sr.ReadToEnd();
-        sr.Close();
+        line = "";
+        if (File.Exists(config))
+        {
+            StreamReader sr = new StreamReader(config, Encoding.GetEncoding(1251));
+            // The whole file is read here, at Save_point time, and the same text is written back in
+            // Commit. Anything added to the file between the two clicks is lost. A file that doesn't
+            // exist yet reads as empty, and Commit creates it with its folder.
+            line = sr.ReadToEnd();
+            sr.Close();
+        }
         Dolg = position.Longitude.ToString();
         Sh = position.Latitude.ToString();
         // ToString follows the current culture, which may use a comma as the decimal mark. Commas
@@ -890,8 +894,16 @@ public class Form1 : System.Windows.Forms.Form
         }
 
 
-        // The counter lives only in memory and starts at 0 on each run. It never reads the numbers
-        // of lines already in the file.
+        // The counter goes on from the highest number that starts a line already in the file, so
+        // a new run doesn't repeat the numbers of earlier ones.
+        foreach (string old in line.Split('\n'))
+        {
+            int number;
+            if (int.TryParse(old.Split(',')[0], out number) && number > index)
+            {
+                index = number;
+            }
+        }
         index++;
 
 
@@ -902,6 +914,7 @@ public class Form1 : System.Windows.Forms.Form
 
         //Записываем данные в конфиг-файл
 
+        new FileInfo(config).Directory.Create();
         StreamWriter sw = new StreamWriter(config, false, Encoding.GetEncoding(1251));
         // The writer overwrites the file, so the old content has to be written first, with the new
         // record after it. If the old text doesn't end in a line break, the record joins its last

@@ -44,6 +44,12 @@ public class SavePointTests
             program.Press("button1");
             AssertDialog(program, false);
         }
+        // a position has come, but the receiver has no valid fix yet
+        using (Program program = WithFix("$GPRMC,093000.00,V,,,,,,,131226,,,N*4E\n"))
+        {
+            program.Press("button1");
+            AssertDialog(program, false);
+        }
     }
 
     [Fact]
@@ -59,14 +65,15 @@ public class SavePointTests
     }
 
     [Fact]
-    public void SavePointWithNoConfigFileThrows()
+    public void SavePointWithNoConfigFileStartsIt()
     {
         using (Program program = WithFix())
         {
             File.Delete(program.Config);
-            Exception thrown = Record.Exception(() => program.Press("button1"));
-            Assert.IsType<FileNotFoundException>(thrown.GetBaseException());
-            AssertDialog(program, false);
+            program.Press("button1");
+            AssertDialog(program, true);
+            program.Press("Commit");
+            Assert.Matches("^[0-9]+,37.6,55.7,102,40,1,210\r?\n$", File.ReadAllText(program.Config));
         }
     }
 
