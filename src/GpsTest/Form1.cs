@@ -25,7 +25,7 @@ public class Form1 : System.Windows.Forms.Form
     private EventHandler updateDataHandler;
     private GpsDeviceState device;
     private GpsPosition position;
-    string arg, arg2, Dolg, Sh, Napr, line;
+    string arg, arg2, Dolg, Sh, Napr, configText;
     /// <summary>
     /// These are indexes into ilType (0-10), ilSpeed (0-10) and ilDir (0-2). Every handler must
     /// keep them in these ranges or Images[...] throws.
@@ -506,14 +506,14 @@ public class Form1 : System.Windows.Forms.Form
         }
         
         // считываем цифровые обозначения координат в GPS-точке
-        line = "";
+        configText = "";
         if (File.Exists(config))
         {
             StreamReader sr = new StreamReader(config, Encoding.GetEncoding(1251));
             // The whole file is read here, at Save_point time, and the same text is written back in
             // Commit. Anything added to the file between the two clicks is lost. A file that doesn't
             // exist yet reads as empty, and Commit creates it with its folder.
-            line = sr.ReadToEnd();
+            configText = sr.ReadToEnd();
             sr.Close();
         }
         Dolg = position.Longitude.ToString();
@@ -896,10 +896,10 @@ public class Form1 : System.Windows.Forms.Form
 
         // The counter goes on from the highest number that starts a line already in the file, so
         // a new run doesn't repeat the numbers of earlier ones.
-        foreach (string old in line.Split('\n'))
+        foreach (string line in configText.Split('\n'))
         {
             int number;
-            if (int.TryParse(old.Split(',')[0], out number) && number > index)
+            if (int.TryParse(line.Split(',')[0], out number) && number > index)
             {
                 index = number;
             }
@@ -919,7 +919,7 @@ public class Form1 : System.Windows.Forms.Form
         // The writer overwrites the file, so the old content has to be written first, with the new
         // record after it. If the old text doesn't end in a line break, the record joins its last
         // line.
-        sw.Write(line);
+        sw.Write(configText);
         sw.WriteLine(arg + arg2 + Napr);
 
         sw.Close();
